@@ -1,7 +1,6 @@
 namespace KBiFactoBD.ServiceReference {
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(Namespace="http://kactus", ConfigurationName="ServiceReference.IKBiFactoWCF", SessionMode=System.ServiceModel.SessionMode.Required)]
     public interface IKBiFactoWCF {
