@@ -8,7 +8,8 @@ using KBiFactoBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends no fault text but with exception details, so "Sesión no iniciada" needs them.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicaciones : IKBiFactoWCF
     {
         private static string g_usuario;
@@ -33,6 +34,8 @@ namespace AppServer
         {
             if (valor is Array l_arr)
                 return "{ " + string.Join(", ", l_arr.Cast<object>().Select(Formato)) + " }";
+            if (valor is string)
+                return "\"" + valor + "\"";
             return valor == null ? "null" : valor.ToString();
         }
 
