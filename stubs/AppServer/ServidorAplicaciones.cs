@@ -8,7 +8,7 @@ using KBiFactoBD.ServiceReference;
 
 namespace AppServer
 {
-    // Mono sends no fault text but with exception details, so "Sesión no iniciada" needs them.
+    // Mono's dispatcher sends a fault's own text, such as "Sesión no iniciada", only with exception details.
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicaciones : IKBiFactoWCF
     {
