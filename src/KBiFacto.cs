@@ -559,8 +559,9 @@ namespace KBiFactoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the current channel without closing the previous one. Every later call, and
-            // any reconnect, uses this channel.
+            // Aborts the previous channel, which may be faulted, and replaces it. Every later call,
+            // and any reconnect, uses this channel.
+            if (this.com != null) ((IClientChannel)this.com).Abort();
             this.com = new ServiceWrapper<IKBiFactoWCF>(valueA, valueB).Channel;            
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -186,10 +187,22 @@ namespace KBiFactoBD.Tests
             Assert.Equal("", l_params);
         }
 
+        private int ConexionesAbiertasDelCliente()
+        {
+            int l_cuenta = 0;
+            foreach (var l_conexion in IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections())
+                if (l_conexion.RemoteEndPoint.Port == g_puerto && l_conexion.State == TcpState.Established) l_cuenta++;
+            return l_cuenta;
+        }
+
         [Fact]
         public void Reconexion_CreaUnCanalNuevoYRepiteElLogin()
         {
             Login();
+            // A new channel releases the previous one.
+            g_kbi.Set_Appserver("localhost", g_puerto.ToString());
+            Login();
+            Assert.Equal(1, ConexionesAbiertasDelCliente());
             object l_owner = "", l_params = "";
             Reiniciar("secreta");
             Assert.Equal(DBNull.Value, g_kbi.AS_ApplyUpdates("dspReconexion", new byte[] { 7 }, 0, out int l_errores, ref l_owner));
