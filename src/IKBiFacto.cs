@@ -18,7 +18,7 @@ namespace KBiFactoBD
         /// Must be called before any other member, because it creates the service channel that the
         /// other calls use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         /// <summary>
         /// p_data_in is passed as a COM variant and must hold an object array.
         /// </summary>

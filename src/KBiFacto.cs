@@ -25,8 +25,8 @@ namespace KBiFactoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace KBiFactoBD
             // Rebuilds the channel from the endpoint values saved by the last Set_Appserver call,
             // then logs in again with the input saved by the last ProgramLogin. Both must have run
             // at least once before a reconnect can work.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Only a return value of 1 is treated as a failed login, and the server's error text
             // becomes the COM message. Any other value, including the 0 that ProgramLogin returns
             // after a communication or timeout failure, lets the caller go on to retry its
@@ -555,14 +555,14 @@ namespace KBiFactoBD
         }
 
 
-    public void Set_Appserver(string valueA, string valueB)
+    public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // Aborts the previous channel, which may be faulted, and replaces it. Every later call,
             // and any reconnect, uses this channel.
             if (this.com != null) ((IClientChannel)this.com).Abort();
-            this.com = new ServiceWrapper<IKBiFactoWCF>(valueA, valueB).Channel;            
+            this.com = new ServiceWrapper<IKBiFactoWCF>(pStServidor, pStPuerto).Channel;            
         }
 
         public KBiFacto()
