@@ -3,9 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace KBiFactoBD
 {
-    using System;
-    using System.Runtime.InteropServices;
-
     /// <summary>
     /// COM contract for the utility and login calls. The data-provider calls come through
     /// IAppServer instead.
