@@ -74,7 +74,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 // After a communication failure the channel is rebuilt and the session logged in
                 // again, then the call is retried once. A second failure in the retry is not
@@ -86,7 +86,7 @@ namespace KBiFactoBD
                 else
                     return l_mret;
             }
-            catch (TimeoutException e3)
+            catch (TimeoutException)
             {
                 // A timeout gets the same single reconnect and retry as a communication failure.
                 InicializaServer();
@@ -136,14 +136,14 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 Object l_mret = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_arr, ref OwnerData);
                 Params = "";
                 return l_mret;
             }
-            catch (TimeoutException e3)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object l_mret = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref l_arr, ref OwnerData);
@@ -181,7 +181,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, l_arr);
@@ -208,7 +208,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
@@ -233,7 +233,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
@@ -258,7 +258,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -527,7 +527,7 @@ namespace KBiFactoBD
             {
                 throw new System.Runtime.InteropServices.COMException(e1.Message);
             }
-            catch (CommunicationException e2)
+            catch (CommunicationException)
             {
                 // EjecutarSQL reconnects and retries once on both communication failure and
                 // timeout, like AS_ApplyUpdates. The input is cast again because the variable from
@@ -539,7 +539,7 @@ namespace KBiFactoBD
                 pDataOUT = lobj_data_out;
                 return l_ret;
             }
-            catch (TimeoutException e3)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] l_data =(object[])pDataIN;
