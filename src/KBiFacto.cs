@@ -326,13 +326,13 @@ namespace KBiFactoBD
             {
                 // On communication failure or timeout no exception is raised. The method returns 0
                 // with the exception message in p_txtError and a boxed 0 as the output data.
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e2.Message;
                 return 0;
             }
             catch (TimeoutException e3)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e3.Message;
                 return 0;
             }
@@ -353,7 +353,7 @@ namespace KBiFactoBD
                 l_arr[0] = "";
             }
             else
-                l_arr = ((object[])pDataIN);
+                l_arr = (object[])pDataIN;
 
             try
             {
@@ -467,8 +467,7 @@ namespace KBiFactoBD
             try
             {
                 object[] arrPars = (object[])pDataIN;
-                int l_ret = this.com.GenerarRMT(arrPars);
-                return l_ret;
+                return this.com.GenerarRMT(arrPars);
             }
             catch (FaultException e1)
             {
